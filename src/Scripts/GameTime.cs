@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class GameTime {
+    public static float DeltaTime {
+        get { return Time.deltaTime; }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Offer : ScriptableObject {
+    public AirplaneData Item;
+    public float SoftCurrencyDiscount;
+}

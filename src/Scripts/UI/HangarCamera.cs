@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HangarCamera : MonoBehaviour {
+    public float DistanceMin;
+    public float DistanceMax;
+}
