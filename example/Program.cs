@@ -52,17 +52,19 @@ public static class Program {
     private static string Describe(GameObject g) {
         var text = g.name;
         var label = g.GetComponent<UILabel>();
+        var bar = g.GetComponent<UIProgressBar>();
+        var button = g.GetComponent<UIButton>();
         var sprite = g.GetComponent<UISprite>();
         var texture = g.GetComponent<UITexture>();
         var audio = g.GetComponent<AudioSource>();
         var particle = g.GetComponent<ParticleSystem>();
         var camera = g.GetComponent<HangarCamera>();
         if (label != null) text += " \"" + label.text + "\"";
-        if (g.GetComponent<UIProgressBar>() != null) text += " [" + g.GetComponent<UIProgressBar>().value.ToString("0.00") + "]";
+        if (bar != null) text += " [" + bar.value.ToString("0.00") + "]";
         if (sprite != null && !sprite.color.Equals(Color.white)) text += " (highlighted)";
         if (sprite != null && sprite.fillAmount < 1) text += " fill " + sprite.fillAmount.ToString("0.00");
         if (texture != null && texture.mainTexture != null) text += " <" + texture.mainTexture.name + ">";
-        if (g.GetComponent<UIButton>() != null && !g.GetComponent<UIButton>().enabled) text += " (disabled)";
+        if (button != null && !button.enabled) text += " (disabled)";
         if (audio != null || particle != null) text += (audio != null ? audio.isPlaying : particle.isPlaying) ? " (playing)" : " (stopped)";
         if (camera != null) text += " distance " + camera.DistanceMin + "-" + camera.DistanceMax;
         return text;

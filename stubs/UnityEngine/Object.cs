@@ -38,9 +38,9 @@ namespace UnityEngine {
             }
             var root = (GameObject)map[original];
             root.name += "(Clone)";
-            root.transform.parent = null;
             root.transform.localPosition = position;
             root.transform.rotation = rotation;
+            root.transform.parent = null;
             return root;
         }
 
