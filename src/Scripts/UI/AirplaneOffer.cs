@@ -11,7 +11,7 @@ public class AirplaneOffer : UIScreen {
     public System.Action EventBought;
 
     public void ShowOffer() {
-        var mission = App.User.Regions.SelectedLevel as MissionData;
+        var mission = App.User.Regions.SelectedLevel;
         AirplaneData offeredPlane = null;
         foreach (var item in mission.MissionAirplanes) {
             if (item.StoreItem.IapId != null && !App.User.Inventory.Contains(item)) {

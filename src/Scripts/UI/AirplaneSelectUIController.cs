@@ -69,7 +69,7 @@ public class AirplaneSelectUIController : UIScreen {
         _screenController.ShowScreen<AirplaneSelectUIController>();
         var pos = 0.0f;
 
-        _mission = (MissionData)App.User.Regions.Selected.SelectedLevel;
+        _mission = App.User.Regions.Selected.SelectedLevel;
         if(_mission.MissionAirplanes.Count() > 0){
 	        _recommended = _mission.MissionAirplanes[0];
          }
@@ -272,7 +272,7 @@ public class AirplaneSelectUIController : UIScreen {
                 var regions = App.User.Regions;
                 foreach (var region in regions)
                 {
-                    var mission = region[4] as MissionData;
+                    var mission = region[4];
                     if (airplane.IsGlider && mission.SupportsGlider ||
                         airplane.IsWater && mission.SupportsSeaAirplanes ||
                         airplane.IsAmphibius && mission.SupportsAmphibiusAirplanes)
