@@ -205,7 +205,7 @@ public class AirplaneSelectUIController : UIScreen {
             return false;
         }
 
-        if (TrimString(bundle1) == TrimString(bundle2))
+        if (fix1 == fix2)
         {
             return true;
         }
@@ -306,8 +306,7 @@ public class AirplaneSelectUIController : UIScreen {
             _equippedButton.SetActive(false);
             _equipButton.SetActive(false);
             _buyButton.gameObject.SetActive(true);
-            var item = airplane.StoreItem;
-            _buyButton.Setup(item);
+            _buyButton.Setup(airplane.StoreItem);
 
             _lotteryPrizeButton.SetActive(false);
         }
@@ -429,7 +428,7 @@ public class AirplaneSelectUIController : UIScreen {
         var missionCount = App.User.Regions.Top.Number;
         if (autoScroll && missionCount > 0)
         {
-            PlayerPrefs.SetInt(AirplaneSelectUIController.StartAutoScrollSaveKey, 0);
+            PlayerPrefs.SetInt(StartAutoScrollSaveKey, 0);
             PlayerPrefs.Save();
         }
     }
