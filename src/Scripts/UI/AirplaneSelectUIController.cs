@@ -350,17 +350,17 @@ public class AirplaneSelectUIController : UIScreen {
     {
         var coinsScreen = _screenController.GetScreen<CoinsPopUp>();
         coinsScreen.EventCancelled -= DeclinedCoinsOffer;
-        Invoke("NoCoinstTip", 0.3f);
+        Invoke("NoCoinsTip", 0.3f);
     }
 
     void NoCoinsRegisters() {
         var infoScreen = _screenController.GetScreen<InfoPopupScreen>();
         infoScreen.EventButtonPressed -= MoreCoinsPressed;
         infoScreen.EventCancelPressed -= NoCoinsRegisters;
-        Invoke("NoCoinstTip", 0.3f);
+        Invoke("NoCoinsTip", 0.3f);
     }
 
-    void NoCoinstTip() {
+    void NoCoinsTip() {
         int opens = PlayerPrefs.GetInt("NoCoinsTipCount", 0);
 
         if (opens < 2) {
