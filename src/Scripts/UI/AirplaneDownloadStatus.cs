@@ -97,29 +97,29 @@ public class AirplaneDownloadStatus : MonoBehaviour
         _root.gameObject.SetActive(true);
     }
 
-    private string FormatBytes(long a, long b)
+    private string FormatBytes(long readySize, long totalSize)
     {
-        if (a < 0 || b < 0)
+        if (readySize < 0 || totalSize < 0)
         {
             return string.Empty;
         }
 
-        if (b < 512)
+        if (totalSize < 512)
         {
-            return string.Format("{0} / {1} B", a, b);
+            return string.Format("{0} / {1} B", readySize, totalSize);
         }
-        if (b < 1024 * 512)
+        if (totalSize < 1024 * 512)
         {
-            return string.Format("{0:0.00} / {1:0.0} KB", a / 1024d, b / 1024d);
+            return string.Format("{0:0.00} / {1:0.0} KB", readySize / 1024d, totalSize / 1024d);
         }
-        a /= 1024;
-        b /= 1024;
-        if (b < 1024 * 512)
+        readySize /= 1024;
+        totalSize /= 1024;
+        if (totalSize < 1024 * 512)
         {
-            return string.Format("{0:0.00} / {1:0.0} MB", a / 1024d, b / 1024d);
+            return string.Format("{0:0.00} / {1:0.0} MB", readySize / 1024d, totalSize / 1024d);
         }
-        a /= 1024;
-        b /= 1024;
-        return string.Format("{0:0.00} / {1:0.00} GB", a / 1024d, b / 1024d);
+        readySize /= 1024;
+        totalSize /= 1024;
+        return string.Format("{0:0.00} / {1:0.00} GB", readySize / 1024d, totalSize / 1024d);
     }
 }
