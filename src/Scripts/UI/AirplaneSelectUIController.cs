@@ -440,15 +440,15 @@ public class AirplaneSelectUIController : UIScreen {
 			}
             
 			var button = InstantiateListItem(ref pos, _listItem, _listAnchor.transform);
-            var abutton = button.GetComponent<AirplaneButton>();
+            var airplaneButton = button.GetComponent<AirplaneButton>();
             if (item == _recommended) {
-                abutton.Setup(item, true);
+                airplaneButton.Setup(item, true);
             }
             else {
-                abutton.Setup(item, false);
+                airplaneButton.Setup(item, false);
             }
-            abutton.EventAirplaneSelected += OnAirplaneSelected;
-            abutton.EventPress = OnPress;
+            airplaneButton.EventAirplaneSelected += OnAirplaneSelected;
+            airplaneButton.EventPress = OnPress;
         }
     }
 
