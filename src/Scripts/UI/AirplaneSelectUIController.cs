@@ -91,7 +91,7 @@ public class AirplaneSelectUIController : UIScreen {
             source.Insert(0, mAirplane);
         }
         if (_mission.AirplanesRequired) {
-            // Seocond block - IAP priority
+            // Second block - IAP priority
             if (insertIaps) {
                 foreach (var mAirplane in _mission.MissionAirplanes) {
                     if (mAirplane.IsIAP) {
@@ -248,7 +248,7 @@ public class AirplaneSelectUIController : UIScreen {
 
     private void SetupBuyButton(AirplaneData airplane) {
         var specificMissionAirplane = !_mission.AirplanesRequired && airplane.SpecificMissionOnly;
-        var modeUnsuported = (!_mission.SupportsGlider && airplane.IsGlider)
+        var modeUnsupported = (!_mission.SupportsGlider && airplane.IsGlider)
         || (!_mission.SupportsSeaAirplanes && airplane.IsWater)
                           || (!_mission.SupportsAmphibiusAirplanes && airplane.IsAmphibius);
 
@@ -259,7 +259,7 @@ public class AirplaneSelectUIController : UIScreen {
             _buyButton.gameObject.SetActive(false);
             _lotteryPrizeButton.SetActive(false);
         }
-        else if (specificMissionAirplane || modeUnsuported)
+        else if (specificMissionAirplane || modeUnsupported)
         {
             _specificMissionsButton.SetActive(true);
             _equippedButton.SetActive(false);
@@ -267,7 +267,7 @@ public class AirplaneSelectUIController : UIScreen {
             _buyButton.gameObject.SetActive(false);
             _lotteryPrizeButton.SetActive(false);
 
-            if (modeUnsuported)
+            if (modeUnsupported)
             {
                 var regions = App.User.Regions;
                 foreach (var region in regions)
